@@ -1,0 +1,48 @@
+using Alchera;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Start screen. Its only action begins the photo registration flow.
+/// </summary>
+public class HomeStatePC : MonoBehaviour, IStateMachine
+{
+    [SerializeField] Button RegisterButton;
+
+    void IStateMachine.Setup()
+    {
+        RegisterButton.onClick.AddListener(() =>
+        {
+            // Calls ChangeState on FaceSceneBehavior, but passes a state held by
+            // FaceSceneBehaviorPC.
+            FaceSceneBehavior.inst.ChangeState(FaceSceneBehaviorPC.inst.RegisterPhotoState);
+        });
+    }
+
+    void IStateMachine.Init()
+    {
+        print("HomeState Init Start");
+        gameObject.SetActive(true);
+        print("HomeState Init fin");
+    }
+
+    void IStateMachine.DetectYESAction(ref Alchera.FaceLib.Context context, ref FaceData face)
+    {
+        print("HomeState Detect YES");
+    }
+    void IStateMachine.DetectNOAction()
+    {
+        print("HomeState Detect NO");
+    }
+
+    void IStateMachine.Update()
+    {
+    }
+
+    void IStateMachine.Dispose()
+    {
+        print("HomeState Dispose Start");
+        gameObject.SetActive(false);
+        print("HomeState Dispose fin");
+    }
+}
