@@ -1,7 +1,5 @@
 using Alchera.FaceLib;
-using Alchera.WebCam;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using System;
-using UnityEngine.Rendering;
-using UnityEngine.Android;
 
 
 /// <summary>

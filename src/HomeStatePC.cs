@@ -13,9 +13,7 @@ public class HomeStatePC : MonoBehaviour, IStateMachine
     {
         RegisterButton.onClick.AddListener(() =>
         {
-            // Calls ChangeState on FaceSceneBehavior, but passes a state held by
-            // FaceSceneBehaviorPC.
-            FaceSceneBehavior.inst.ChangeState(FaceSceneBehaviorPC.inst.RegisterPhotoState);
+            FaceSceneBehaviorPC.inst.ChangeState(FaceSceneBehaviorPC.inst.RegisterPhotoState);
         });
     }
 

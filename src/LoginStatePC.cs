@@ -1,5 +1,4 @@
 using Alchera;
-using Alchera.FaceLib.Network;
 
 using System.Collections.Generic;
 using UnityEngine;
@@ -135,7 +134,7 @@ public class LoginStatePC : MonoBehaviour, IStateMachine
             {
                 print(string.Format("PostAdminUserLogin Result {0}", result.code));
 
-                FaceSceneBehavior.inst.ChangeState(FaceSceneBehaviorPC.inst.RegisterPhotoState);
+                FaceSceneBehaviorPC.inst.ChangeState(FaceSceneBehaviorPC.inst.RegisterPhotoState);
             }
             else
             {

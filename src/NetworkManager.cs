@@ -38,6 +38,9 @@ public class NetworkManager : MonoBehaviour
     private string deviceManagerURL = "https://device-manager.example";
 
     [SerializeField]
+    private string licenseServerURL = "https://api.cryptlex.com/v3";
+
+    [SerializeField]
     private bool useQAServer = false;
 
     public string URL = "https://api-server.example/api";
@@ -221,9 +224,9 @@ public class NetworkManager : MonoBehaviour
     private IEnumerator _PostLicenseActivations(PostLicenseActivationsFunc callback)
     {
 
-        // The request goes straight to the Cryptlex activations endpoint, not to URL or
+        // The request goes to the licence server's activations endpoint, not to URL or
         // deviceManagerURL. It sends no Authorization header.
-        using (UnityWebRequest www = UnityWebRequest.Post("https://api.cryptlex.com/v3/activations", "POST"))
+        using (UnityWebRequest www = UnityWebRequest.Post(licenseServerURL + "/activations", "POST"))
         {
 
             // UnityWebRequest.Post with a string body would send form-encoded data. Replacing the

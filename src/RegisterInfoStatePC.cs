@@ -263,7 +263,7 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
             return;
         }
 
-        // The face image is sent as raw 112x112 RGB24 data, which is 112*112*3 = 37632 bytes.
+        // The captured face is raw 112x112 RGB24 data, 112*112*3 = 37632 bytes, sent as JPEG.
         // LoadRawTextureData throws if the buffer size differs.
         Texture2D tex = new Texture2D(112, 112, TextureFormat.RGB24, false);
         tex.LoadRawTextureData(TextureToImageData.inst.offMaskFaceImage);
@@ -279,6 +279,7 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
         POST_WorkerInfo newWorkerInfo = new POST_WorkerInfo();
         newWorkerInfo.name = WorkerName.GetValidText;
         newWorkerInfo.company_id = CompanyName.GetValidValue;
+        newWorkerInfo.face = tex.EncodeToJPG();
 
         #region DateTime 변환
 

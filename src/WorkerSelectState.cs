@@ -1,6 +1,5 @@
 using Alchera;
 using Alchera.FaceLib;
-using Alchera.FaceLib.Network;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
