@@ -62,7 +62,5 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-        public void StopAllCoroutines() { foreach (var co in World.coroutines) if (co.m_Owner == this) co.m_Done = true; }
     }
 }

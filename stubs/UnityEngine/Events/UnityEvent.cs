@@ -30,9 +30,7 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName, object argument) =>
             persistent.Add(new PersistentCall { target = target, methodName = methodName, hasArgument = true, argument = argument });
 
-        public int GetPersistentEventCount() => persistent.Count;
 
-        public void RemoveAllListeners() => runtime.Clear();
 
         protected void AddRuntime(Delegate d) { if (d != null) runtime.Add(d); }
         protected void RemoveRuntime(Delegate d) { int i = runtime.LastIndexOf(d); if (i >= 0) runtime.RemoveAt(i); }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public const float PI = (float)System.Math.PI;
         public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
 
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
@@ -13,10 +12,7 @@ namespace UnityEngine
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Abs(float f) => System.Math.Abs(f);
         public static float Ceil(float f) => (float)System.Math.Ceiling(f);
-        public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
         public static float Floor(float f) => (float)System.Math.Floor(f);
-        public static int FloorToInt(float f) => (int)System.Math.Floor(f);
-        public static int RoundToInt(float f) => (int)System.Math.Round(f, System.MidpointRounding.ToEven);
         public static float Sqrt(float f) => (float)System.Math.Sqrt(f);
         public static float Tan(float f) => (float)System.Math.Tan(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;

@@ -148,7 +148,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public void Abort() { }
 
         public void Dispose()
         {

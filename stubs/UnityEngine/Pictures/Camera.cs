@@ -20,24 +20,11 @@ namespace UnityEngine
             }
         }
 
-        public float fieldOfView => FieldOfViewDegrees;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
-
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             float f = FocalLengthPixels;
             return new Vector3(Screen.width * 0.5f + f * position.x / position.z,
                                Screen.height * 0.5f + f * position.y / position.z,
-                               position.z);
-        }
-
-        // The inverse: a screen point (pixels) at depth z (world units in front of the camera).
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            float f = FocalLengthPixels;
-            return new Vector3((position.x - Screen.width * 0.5f) * position.z / f,
-                               (position.y - Screen.height * 0.5f) * position.z / f,
                                position.z);
         }
     }

@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial { get => m_SharedMaterial; set { m_SharedMaterial = value; m_Instanced = false; } }
 
         // As Unity: the first read makes this renderer its own copy of the shared material.
         public Material material

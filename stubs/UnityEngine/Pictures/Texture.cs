@@ -45,7 +45,6 @@ namespace UnityEngine
             Buffer.BlockCopy(data, 0, m_Data, 0, data.Length);
         }
 
-        public byte[] GetRawTextureData() => (byte[])m_Data.Clone();
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }

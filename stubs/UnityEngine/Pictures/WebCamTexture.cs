@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public string deviceName { get; set; } = "";
         public bool isPlaying => m_Playing;
-        public int videoRotationAngle => 0;
-        public bool videoVerticallyMirrored => false;
 
         // As Unity: 16 x 16 until the first frame has come, then the frame's size.
         public override int width { get { TakeFrame(); return m_Width; } set { } }

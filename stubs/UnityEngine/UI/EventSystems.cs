@@ -38,7 +38,6 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject { get; set; }
         public BaseRaycaster module;
         public int index;
-        public bool isValid => gameObject != null;
     }
 
     public abstract class BaseRaycaster : UIBehaviour
