@@ -46,14 +46,7 @@ static class KioskScene
         var photo = Panel<PhotoStateU>("Photo", photoView.transform);
         var pp = photo.gameObject;
         var photoTitle = Text("PhotoTitle", pp, "Look straight at the camera");
-        var guides = Scenes.GuideSprites();
-        Set(photo, "staringThreshold", 0.93f);
-        Set(photo, "detectionTimer", 3f);
-        Set(photo, "faceGuide", Image("FaceGuide", pp, Sprite("face-guide")));
-        Set(photo, "GuideText", Image("GuideText", pp, guides[0]));
-        Set(photo, "loadingLine", Rect(Image("LoadingLine", pp, Sprite("loading-line")).gameObject));
-        Set(photo, "guideSprite", guides);
-        Set(photo, "ScreenBackground", background.gameObject);
+        Scenes.PhotoGuides(photo, pp, background.gameObject);
 
         // ---- Result ----
         var result = Panel<ResultStateU>("Result", canvas.transform);

@@ -59,29 +59,12 @@ static class PCScene
         var pp = Ratio(photo);
         var photoTitle = Text("PhotoTitle", pp, "Look straight at the camera");
         var photoBack = Button("BackButton", pp, "Back");
-        var guides = Scenes.GuideSprites();
         Set(photo, "BackButton", photoBack);
-        Set(photo, "faceGuide", Image("FaceGuide", pp, Sprite("face-guide")));
-        Set(photo, "GuideText", Image("GuideText", pp, guides[0]));
-        Set(photo, "detectionTimer", 3f);
-        Set(photo, "loadingLine", Rect(Image("LoadingLine", pp, Sprite("loading-line")).gameObject));
-        Set(photo, "guideSprite", guides);
-        Set(photo, "staringThreshold", 0.93f);
-        Set(photo, "ScreenBackground", background.gameObject);
+        Scenes.PhotoGuides(photo, pp, background.gameObject);
 
         // ---- PhotoResult ----
         var photoResult = Panel<PhotoResultStatePC>("PhotoResult", canvas.transform);
-        var prp = Ratio(photoResult);
-        var photoResultTitle = Text("PhotoResultTitle", prp, "Is this photo all right?");
-        var person = Image("PersonImage", prp);
-        person.material = Material("PersonImageMaterial");
-        var retake = Button("RetakeButton", prp, "Retake");
-        var confirm = Button("ConfirmButton", prp, "Confirm");
-        var photoResultBack = Button("BackButton", prp, "Back");
-        Set(photoResult, "RetakeButton", retake);
-        Set(photoResult, "ConfirmButton", confirm);
-        Set(photoResult, "BackButton", photoResultBack);
-        Set(photoResult, "PersonImage", person);
+        var photoResultTexts = Scenes.PhotoResult(photoResult, Ratio(photoResult));
 
         // ---- RegisterInfo ----
         var info = Panel<RegisterInfoStatePC>("RegisterInfo", canvas.transform);
@@ -130,7 +113,7 @@ static class PCScene
         Set(language, "HomeText", new[] { homeTitle, Label(register) });
         Set(language, "RegisterPhotoText", new[] { registerPhotoTitle, Label(capture), Label(registerPhotoBack) });
         Set(language, "PhotoText", new[] { photoTitle, Label(photoBack) });
-        Set(language, "PhotoResultText", new[] { photoResultTitle, Label(retake), Label(confirm), Label(photoResultBack) });
+        Set(language, "PhotoResultText", photoResultTexts);
         Set(language, "RegisterInfoText", new[] { infoTitle, nameLabel, companyLabel, entryLabel, healthLabel,
             qualificationLabel, phoneLabel, payLabel, Label(save), Label(infoBack) });
         Set(language, "FinishText", new[] { finishTitle, Label(cont), Label(finishHome) });

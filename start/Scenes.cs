@@ -126,13 +126,38 @@ public static class Scenes
         return select;
     }
 
-    /// <summary>Six guide pictures: for Japanese then English, no face / turned away / facing the camera.</summary>
-    internal static Sprite[] GuideSprites()
+    /// <summary>
+    /// The camera screen's guide and timer fields (PhotoStatePC and PhotoStateU name them alike): six
+    /// guide pictures, for Japanese then English, no face / turned away / facing the camera.
+    /// </summary>
+    internal static void PhotoGuides(Component photo, GameObject panel, GameObject background)
     {
-        var sprites = new Sprite[6];
+        var guides = new Sprite[6];
         string[] lang = { "ja", "en" };
         string[] kind = { "no-face", "look-front", "hold-still" };
-        for (int i = 0; i < 6; i++) sprites[i] = Kit.Sprite("guide-" + lang[i / 3] + "-" + kind[i % 3]);
-        return sprites;
+        for (int i = 0; i < 6; i++) guides[i] = Kit.Sprite("guide-" + lang[i / 3] + "-" + kind[i % 3]);
+        Kit.Set(photo, "staringThreshold", 0.93f);
+        Kit.Set(photo, "detectionTimer", 3f);
+        Kit.Set(photo, "faceGuide", Kit.Image("FaceGuide", panel, Kit.Sprite("face-guide")));
+        Kit.Set(photo, "GuideText", Kit.Image("GuideText", panel, guides[0]));
+        Kit.Set(photo, "loadingLine", Kit.Rect(Kit.Image("LoadingLine", panel, Kit.Sprite("loading-line")).gameObject));
+        Kit.Set(photo, "guideSprite", guides);
+        Kit.Set(photo, "ScreenBackground", background);
+    }
+
+    /// <summary>The PhotoResult screen's controls in its panel; returns its texts for the language loader.</summary>
+    internal static Text[] PhotoResult(PhotoResultStatePC photoResult, GameObject panel)
+    {
+        var title = Kit.Text("PhotoResultTitle", panel, "Is this photo all right?");
+        var person = Kit.Image("PersonImage", panel);
+        person.material = Kit.Material("PersonImageMaterial");
+        var retake = Kit.Button("RetakeButton", panel, "Retake");
+        var confirm = Kit.Button("ConfirmButton", panel, "Confirm");
+        var back = Kit.Button("BackButton", panel, "Back");
+        Kit.Set(photoResult, "RetakeButton", retake);
+        Kit.Set(photoResult, "ConfirmButton", confirm);
+        Kit.Set(photoResult, "BackButton", back);
+        Kit.Set(photoResult, "PersonImage", person);
+        return new[] { title, Kit.Label(retake), Kit.Label(confirm), Kit.Label(back) };
     }
 }

@@ -238,18 +238,7 @@ static class TabletScene
 
         // ---- PhotoResult (the PC scene's state; never entered here) ----
         var photoResult = Panel<PhotoResultStatePC>("PhotoResult", c);
-        var prp = photoResult.gameObject;
-        var prTitle = Text("PhotoResultTitle", prp, "Is this photo all right?");
-        var person = Image("PersonImage", prp);
-        person.material = Material("PersonImageMaterial");
-        var prRetake = Button("RetakeButton", prp, "Retake");
-        var prConfirm = Button("ConfirmButton", prp, "Confirm");
-        var prBack = Button("BackButton", prp, "Back");
-        Set(photoResult, "RetakeButton", prRetake);
-        Set(photoResult, "ConfirmButton", prConfirm);
-        Set(photoResult, "BackButton", prBack);
-        Set(photoResult, "PersonImage", person);
-        texts["PhotoResultText"] = new[] { prTitle, Label(prRetake), Label(prConfirm), Label(prBack) };
+        texts["PhotoResultText"] = Scenes.PhotoResult(photoResult, photoResult.gameObject);
 
         // ---- Finish, CreateFinish, UpdateFinish ----
         var finish = Panel<FinishState>("Finish", c);
