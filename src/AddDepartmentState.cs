@@ -35,7 +35,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
     public UnityEngine.UI.Text ErrorMsgbody;
     [SerializeField] private GameObject ErrorMsgTitle;
     [SerializeField] private Button BackToHomeButton;
-    private string cachedError;
+    private string cachedError = "";
 
     void IStateMachine.Setup()
     {
@@ -69,7 +69,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
             RegisterCompany();
         });
         // After a FACE-F0010 result the user goes to the home screen; any other cached code goes
-        // to login. cachedError is set only in cb, so this needs a server reply first.
+        // to login.
         BackToHomeButton.onClick.AddListener(() =>
         {
             ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = 2;

@@ -167,7 +167,7 @@ public class CalendarController : MonoBehaviour {
     }
 
     private enum MonthText {
-        January = 1, Feburary = 2, March = 3, April = 4, May = 5, June = 6, July = 7, August = 8, September = 9, October = 10, November = 11, December = 12
+        January = 1, February = 2, March = 3, April = 4, May = 5, June = 6, July = 7, August = 8, September = 9, October = 10, November = 11, December = 12
     }
 
     public void OnDateItemClick(string day) {

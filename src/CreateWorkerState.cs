@@ -123,7 +123,7 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
         inputValidityInspector.advancedInputs.Add(Email);
 
         TakePhotoButton.onClick.AddListener(() => {
-            PlayerPrefs.SetInt("selectedDepartmentIdx", CompanyName.input.value);
+            PlayerPrefs.SetInt("selectedDepartmentIdx", CompanyName.input.value - 1);
             PlayerPrefs.SetInt("Request-CreateWorkerState", 1);
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.PhotoState);
         });

@@ -71,7 +71,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
     /// </summary>
     private int prevPid;
     public string currentSearchString;
-    string cachedError;
+    string cachedError = "";
 
 
     void IStateMachine.Setup()

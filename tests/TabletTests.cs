@@ -179,8 +179,12 @@ public class TabletTests
         Assert.Equal(expected, Driver.Text("AddDepartment/Error/ErrorMsgbody"));
         Assert.False(Driver.Shown("AddDepartment/LoadingScreen"));
         lock (d.Store) Assert.Equal(3, d.Store.companies.Count);
+        d.Do("click AddDepartment/Error/BackToHomeButton");
+        Assert.Same(F.LoginState, F.currentState);
         F.ChangeState(F.SelectWorkerState);
         d.Until(() => Driver.Shown("SelectWorker/Error") && Driver.Text("SelectWorker/Error/ErrorMsgbody") == expected);
+        d.Do("click SelectWorker/Error/BackToHomeButton");
+        Assert.Same(F.LoginState, F.currentState);
     }
 
     [Fact] // rule (R4): worker-selection error panel; BackToHome goes Home on FACE-F0010, to Login otherwise
