@@ -114,7 +114,7 @@ public class KioskTests
                 Assert.Equal((Color)new Color32(255, 225, 225, 255), Driver.Get<Image>("Login/ID").color);
                 d.Do("type ID admin", "type Password wrong", "click LoginButton");
                 d.Until(() => Driver.Text("Login/Error") != "");
-                Assert.Equal("Login error 401 : Invalid username or password", Driver.Text("Login/Error"));
+                Assert.Equal("Login error 401 : Invalid username or password.", Driver.Text("Login/Error"));
                 d.Do("type Password admin1234", "click LoginButton");
                 d.UntilShown("Photo");
                 Assert.False(Driver.Shown("Login"));
@@ -206,7 +206,7 @@ public class KioskTests
         Kiosk.ChangeState(Kiosk.PhotoState);
         Kiosk.ChangeState(Kiosk.ResultState);
         d.Until(() => Driver.Shown("Result/Error") && !Driver.Shown("LoadingScreen"));
-        Assert.Equal("reconnect error 401 :\nInvalid username or password.\n", Driver.Text("ErrorMsgbody"));
+        Assert.Equal("reconnect error 401 :\nInvalid username or password.\n\n", Driver.Text("ErrorMsgbody"));
         d.Do("click BacktoHomeButton");
         d.UntilShown("Login");
     }

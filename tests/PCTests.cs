@@ -64,7 +64,7 @@ public class PCTests
         Assert.False(Marked("ID"));
         d.Do("type Password wrong", "key Return");
         d.Until(() => Driver.Text("Login/Error") != "");
-        Assert.Equal("Login error 401 : Invalid username or password", Driver.Text("Login/Error"));
+        Assert.Equal("Login error 401 : Invalid username or password.", Driver.Text("Login/Error"));
         Assert.True(Driver.Shown("Login"));
 
         d.Do("type Password admin1234", "key Return");

@@ -50,7 +50,7 @@ public class TabletTests
         Assert.Equal("", NetworkManager.inst.AdminID);
         d.Do("type ID admin", "click LoginButton");
         d.Until(() => Driver.Text("Login/Error") != "");
-        Assert.StartsWith("Login error 401 : Invalid username or password", Driver.Text("Login/Error"));
+        Assert.StartsWith("Login error 401 : Invalid username or password.", Driver.Text("Login/Error"));
         Assert.Same(F.LoginState, F.currentState);
         d.Do("type Password admin1234", "click LoginButton");
         d.UntilShown("LicenseExpired");
@@ -172,7 +172,7 @@ public class TabletTests
     {
         using var d = SignedIn();
         lock (d.Store) { d.Store.tokens.Clear(); d.Store.admins[0].password = "changed"; }
-        const string expected = "reconnect error 401 :\nInvalid username or password.\n";
+        const string expected = "reconnect error 401 :\nInvalid username or password.\n\n";
         F.ChangeState(F.AddDepartmentState);
         d.Do("type AddDepartment/CompanyName Painting", "click AddDepartment/SaveButton");
         d.UntilShown("AddDepartment/Error");

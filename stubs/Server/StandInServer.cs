@@ -165,7 +165,7 @@ public static class StandInServer
             lock (s)
             {
                 if (body == null || !s.admins.Any(a => a.username == body.username && a.password == body.password))
-                    return Results.Text("Invalid username or password.", statusCode: 401);
+                    return Results.Text("Invalid username or password.\n", statusCode: 401);
                 string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
                 DateTime until = DateTime.UtcNow + tokenLifetime;
                 s.tokens[token] = until;

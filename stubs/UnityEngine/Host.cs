@@ -318,7 +318,11 @@ namespace UnityEngine
                 case Dropdown dd: d = "Dropdown value=" + dd.value + " options=[" + string.Join(", ", dd.options.Select(o => Quote(o.text))) + "]"; break;
                 case Toggle tg: d = "Toggle " + (tg.isOn ? "on" : "off"); break;
                 case Button _: d = "Button"; break;
-                case Image i: return "Image" + (i.sprite != null ? " sprite=" + i.sprite.name : "");
+                case Image i:
+                    Color32 k = i.color;
+                    bool white = k.r == 255 && k.g == 255 && k.b == 255 && k.a == 255;
+                    return "Image" + (i.sprite != null ? " sprite=" + i.sprite.name : "")
+                        + (white ? "" : " color=" + k.r + "," + k.g + "," + k.b + "," + k.a);
                 default: return null;
             }
             if (c is Selectable s && !s.IsInteractable()) d += " (not interactable)";

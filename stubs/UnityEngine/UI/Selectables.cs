@@ -172,14 +172,17 @@ namespace UnityEngine.UI
             public Sprite image { get => m_Image; set => m_Image = value; }
         }
 
+        [SerializeField] Text m_CaptionText;
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public List<OptionData> options { get => m_Options; set => m_Options = value; }
+        public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
+        public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        // As Unity: ignored while there are no options or when unchanged, else clamped; fires on change.
+        // As Unity: ignored while there are no options or when unchanged, else clamped; the caption
+        // shows the new option, then onValueChanged fires.
         public int value
         {
             get => m_Value;
@@ -187,8 +190,16 @@ namespace UnityEngine.UI
             {
                 if (value == m_Value || m_Options.Count == 0) return;
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
                 m_OnValueChanged.Invoke(m_Value);
             }
+        }
+
+        /// <summary>The caption shows the chosen option's text ("" with no options).</summary>
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText != null)
+                m_CaptionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : "";
         }
     }
 }
