@@ -39,7 +39,7 @@ public class Scroll : MonoBehaviour
             //item's top
             float itemTop = viewPortRectTransform.rect.height/2 - (newItemHeight * i);
 
-            rectTransformRowObject.offsetMin = new Vector2(itemLeft, itemTop);
+            rectTransformRowObject.offsetMin = new Vector2(itemLeft, itemTop - newItemHeight);
 
             itemLeft = rectTransformRowObject.offsetMin.x + itemHeight;
             itemTop = rectTransformRowObject.offsetMin.y + newItemHeight;

@@ -22,7 +22,7 @@ public class AlcheraUtilsTests
     public void BoundRectKeepsTheRectInsideTheTexture()
     {
         Assert.Equal(new RectInt(80, 10, 20, 30), AlcheraUtils.boundRect(new RectInt(80, 10, 50, 30), 100, 100));
-        Assert.Equal(new RectInt(0, 0, 50, 30), AlcheraUtils.boundRect(new RectInt(-10, -5, 50, 30), 100, 100));
+        Assert.Equal(new RectInt(0, 0, 40, 25), AlcheraUtils.boundRect(new RectInt(-10, -5, 50, 30), 100, 100));
         Assert.Equal(new RectInt(10, 90, 20, 10), AlcheraUtils.boundRect(new RectInt(10, 90, 20, 40), 100, 100));
     }
 

@@ -228,6 +228,7 @@ public class PCTests
         var rows = viewport.Cast<Transform>().Select(t => (RectTransform)t).ToArray();
         Assert.All(rows, r => Assert.Equal((400f, 80f), (r.rect.width, r.rect.height)));
         Assert.Equal(new[] { 80f, 80f }, new[] { rows[0].offsetMin.y - rows[1].offsetMin.y, rows[1].offsetMin.y - rows[2].offsetMin.y });
+        Assert.Equal((120f, -120f), (rows[0].offsetMax.y, rows[2].offsetMin.y));
         Host.Reset();
     }
 

@@ -36,14 +36,15 @@ namespace Alchera {
 
         /// <summary>
         /// Raises negative minimums to 0 and trims the size so the rect ends at the texture edge: x
-        /// = 80 with width 50 in a 100-wide texture keeps x at 80 and cuts the width to 20.
+        /// = 80 with width 50 in a 100-wide texture keeps x at 80 and cuts the width to 20, and x =
+        /// -10 with width 50 moves x to 0 and cuts the width to 40.
         /// </summary>
         public static RectInt boundRect(RectInt rect, int width, int height) {
             return new RectInt(
                 Mathf.Max(rect.xMin, 0),
                 Mathf.Max(rect.yMin, 0),
-                Mathf.Min(width - rect.xMin, rect.width),
-                Mathf.Min(height - rect.yMin, rect.height)
+                Mathf.Min(width, rect.xMax) - Mathf.Max(rect.xMin, 0),
+                Mathf.Min(height, rect.yMax) - Mathf.Max(rect.yMin, 0)
             );
         }
         public static RectInt RotateRect(RectInt rect, int width, int height, int cwAngle) {
