@@ -100,6 +100,7 @@ public class LoginStatePC : MonoBehaviour, IStateMachine
         ID.input.text = "";
         Password.input.text = "";
 
+        currentSelectUIIdx = 0;
         if(selectableUIList.Count > 0)
             selectableUIList[0].Select();
 

@@ -78,6 +78,9 @@ public class PhotoResultStatePC : MonoBehaviour, IStateMachine
     {
 
         print("PhotoResultStatePC Dispose Start");
+        // Destroys the texture and sprite that Init created for this visit.
+        Destroy(PersonImage.material.GetTexture("_MainTex"));
+        Destroy(PersonImage.sprite);
        
         gameObject.SetActive(false);            
 

@@ -125,7 +125,7 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
 
         PaidPerDate.checkList.Add(() =>
         {
-            if (PaidPerDate.input.text == "")
+            if (!float.TryParse(PaidPerDate.input.text, out _))
             {
                 PaidPerDate.GetComponent<Image>().color = errorColor;
                 return false;
@@ -200,6 +200,7 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
         PaidPerDate.input.text = "";
 
         this.gameObject.SetActive(true);
+        currentSelectUIIdx = 0;
         if (selectableUIList.Count > 0)
             selectableUIList[0].Select();
 
@@ -212,6 +213,10 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
     public void GetcompanyList()
     {
         Error.SetActive(false);
+        ErrorMsgTitle.SetActive(true);
+        ErrorMsgbody.gameObject.SetActive(true);
+        ExistErrorMsgTitle.SetActive(false);
+        ExistErrorMsgBody.SetActive(false);
         NetworkManager.inst.GetCompanyList(GetCompanyListCallBack);
     }
 
@@ -280,6 +285,7 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
         newWorkerInfo.name = WorkerName.GetValidText;
         newWorkerInfo.company_id = CompanyName.GetValidValue;
         newWorkerInfo.face = tex.EncodeToJPG();
+        Destroy(tex);
 
         #region DateTime 변환
 
@@ -295,10 +301,10 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
 
         var cTZone = System.TimeZone.CurrentTimeZone;    
         // The "hh"/"mm" TimeSpan format drops the sign, so the sign is added separately. A zero
-        // offset gets "-", which gives "-00:00".
+        // offset gets "+", which gives "+00:00".
         var hours = cTZone.GetUtcOffset(jsDate).ToString("hh");  
         var minutes = cTZone.GetUtcOffset(jsDate).ToString("mm");  
-        var sign = cTZone.GetUtcOffset(jsDate) > TimeSpan.Zero ? "+" : "-";
+        var sign = cTZone.GetUtcOffset(jsDate) >= TimeSpan.Zero ? "+" : "-";
 
         // The offset is placed inside the format string. With a +09:00 offset the result reads
         // "2024-03-07T23:59:59+09:00".
@@ -311,8 +317,10 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
         day = int.Parse(str.Substring(8, 2));
         jsDate = new DateTime(year, month, day, 23, 59, 59);
 
-        // The offset computed for the entry date is reused here, even if DST differs on the expiry
-        // date.
+        // The offset is worked out again, as DST may differ on the expiry date.
+        hours = cTZone.GetUtcOffset(jsDate).ToString("hh");
+        minutes = cTZone.GetUtcOffset(jsDate).ToString("mm");
+        sign = cTZone.GetUtcOffset(jsDate) >= TimeSpan.Zero ? "+" : "-";
         newWorkerInfo.expired_health_check = jsDate.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hours + ":" + minutes);
         #endregion
 
@@ -320,8 +328,8 @@ public class RegisterInfoStatePC : MonoBehaviour, IStateMachine
 
         newWorkerInfo.qualification = Qualification.GetValidText;
         newWorkerInfo.emergency_contact_number = EmergencyContactNumber.GetValidText;
-        // float.Parse uses the current culture and throws on non-numeric text. The validity check
-        // only rejects empty text.
+        // float.Parse uses the current culture, as the validity check does, which refuses text
+        // it can't read.
         newWorkerInfo.paid_per_date = float.Parse(PaidPerDate.GetValidText);
 
         Error.SetActive(false);

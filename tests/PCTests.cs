@@ -129,7 +129,10 @@ public class PCTests
             "type Qualification Crane", "type EmergencyContactNumber 123", "type PaidPerDate 9000", "click SaveButton");
         Assert.True(Marked("EmergencyContactNumber"));
         Assert.False(Driver.Shown("LoadingScreen"));
-        d.Do("type EmergencyContactNumber 09011112222", "click SaveButton");
+        d.Do("type EmergencyContactNumber 09011112222", "type PaidPerDate 9000 yen", "click SaveButton");
+        Assert.True(Marked("PaidPerDate"));
+        Assert.False(Driver.Shown("LoadingScreen"));
+        d.Do("type PaidPerDate 9000", "click SaveButton");
         d.UntilShown("Finish");
         lock (d.Store)
         {
