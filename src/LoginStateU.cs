@@ -119,6 +119,7 @@ public class LoginStateU : MonoBehaviour, IStateMachine
         Password.input.text = "";
         
         // Focuses the first control so typing lands there without a click.
+        currentSelectUIIdx = 0;
         if (selectableUIList.Count > 0)
             selectableUIList[0].Select();
 

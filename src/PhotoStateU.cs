@@ -138,6 +138,7 @@ public class PhotoStateU : MonoBehaviour, IStateMachine
     {
         print("PhotoStateU Dispose Start");
         GoNextFlag = false;
+        ReadWebcam.instance.PauseCamera();
         // The background is hidden while the camera view shows and restored on leaving.
         ScreenBackground.SetActive(true);
         gameObject.SetActive(false);

@@ -92,8 +92,8 @@ public class ResultStateU : MonoBehaviour, IStateMachine
     }
     public void PostWorkerAttend()
     {
-        // A new texture is made on every visit; Dispose destroys it through the material, so
-        // repeated visits do not pile up textures.
+        // A new texture and sprite are made on every visit; Dispose destroys them, so repeated
+        // visits do not pile them up.
         Texture2D captureTexture = new Texture2D(112, 112, TextureFormat.RGB24, false);
         Rect rec = new Rect(0, 0, captureTexture.width, captureTexture.height);
         PersonPicture.sprite = Sprite.Create(captureTexture, rec, new Vector2(0.5f, 0.5f));
@@ -147,11 +147,12 @@ public class ResultStateU : MonoBehaviour, IStateMachine
             }
             else if (code.Equals("FACE-F0010"))
             {
-                // Takes the part after the first dash, first five characters: a message "A-W0006
-                // x" yields "W0006", which goes to FailState, while anything else shows the error
-                // box.
-                print(result.result.message.Split('-')[1].Substring(0, 5));
-                if (result.result.message.Split('-')[1].Substring(0, 5).Equals("W0006"))
+                // Takes the part after the first dash: a message "A-W0006 x" starts it with
+                // "W0006", which goes to FailState, while anything else, a message without a dash
+                // included, shows the error box.
+                string[] parts = result.result.message.Split('-');
+                print(parts.Length > 1 ? parts[1] : "");
+                if (parts.Length > 1 && parts[1].StartsWith("W0006"))
                     FaceSceneBehaviorU.inst.ChangeState(FaceSceneBehaviorU.inst.FailState);
                 
                 else
@@ -235,8 +236,9 @@ public class ResultStateU : MonoBehaviour, IStateMachine
     void IStateMachine.Dispose()
     {
         print("ResultStateU Dispose Start");
-        // Destroys the texture that PostWorkerAttend created for this visit.
+        // Destroys the texture and sprite that PostWorkerAttend created for this visit.
         Destroy(PersonPicture.material.GetTexture("_MainTex"));
+        Destroy(PersonPicture.sprite);
 
         gameObject.SetActive(false);
         print("ResultStateU Dispose fin");
