@@ -90,8 +90,12 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
 
 
 
-        // Listeners are added on every Init and never removed, so each extra visit makes a button
-        // click run its handler one more time.
+        // Listeners added on an earlier visit are removed first, so a click runs its handler once.
+        RetakeButton.onClick.RemoveAllListeners();
+        LogoutButton.onClick.RemoveAllListeners();
+        BackButton.onClick.RemoveAllListeners();
+        RegisterButton.onClick.RemoveAllListeners();
+        BackToHomeButton.onClick.RemoveAllListeners();
         RetakeButton.onClick.AddListener(() =>
         {
             PlayerPrefs.SetInt("Request-CheckWorkerInfoState", 1);
@@ -295,6 +299,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
     public byte[] GetProfileImageBytes()
     {
         Texture2D tex = new Texture2D(112, 112, TextureFormat.RGB24, false);
+        Destroy(tex); // only encoded here; it goes at the end of the frame
         if (PlayerPrefs.GetInt("CreateWorker-PictureTaken", 0) == 0 && PlayerPrefs.GetInt("CheckWorkerInfo-PictureTaken", 0) == 0)
         {
             print("CASE 3");
@@ -309,7 +314,9 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         else if (PlayerPrefs.GetInt("CheckWorkerInfo-PictureTaken", 0) == 1)
         {
             print("CASE 1");
-            tex.LoadRawTextureData(profileImageBytes);
+            // profileImageBytes is empty here, so the photo taken from this screen is read where
+            // PhotoState keeps it.
+            tex.LoadRawTextureData(TextureToImageData.inst.offMaskFaceImage);
             tex.Apply();
             return tex.EncodeToJPG();
 
@@ -395,17 +402,19 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         TimeZone zone = TimeZone.CurrentTimeZone;
         string hr = zone.GetUtcOffset(pastTime).ToString("hh");
         string mn = zone.GetUtcOffset(pastTime).ToString("mm");
-        // A zero offset gets "-", so UTC is sent as "-00:00". The hours and minutes come from the
-        // TimeSpan without a sign, which the PM string supplies.
-        string PM = zone.GetUtcOffset(pastTime) > TimeSpan.Zero ? "+" : "-";
+        // The hours and minutes come from the TimeSpan without a sign, which the PM string
+        // supplies.
+        string PM = zone.GetUtcOffset(pastTime) >= TimeSpan.Zero ? "+" : "-";
         putWorkerInfo.date_of_entry = pastTime.ToString("yyyy-MM-ddTHH:mm:ss" + PM + hr + ":" + mn);
         string expired_health_check = worker.expired_health_check;
         int year2 = int.Parse(expired_health_check.Substring(0, 4));
         int month2 = int.Parse(expired_health_check.Substring(5, 2));
         int day2 = int.Parse(expired_health_check.Substring(8, 2));
         DateTime pastTime2 = new DateTime(year2, month2, day2, 23, 59, 59);
-        // Reuses the offset worked out for the entry date, even if daylight saving differs on the
-        // expiry date.
+        // The offset is worked out again, as daylight saving may differ on the expiry date.
+        hr = zone.GetUtcOffset(pastTime2).ToString("hh");
+        mn = zone.GetUtcOffset(pastTime2).ToString("mm");
+        PM = zone.GetUtcOffset(pastTime2) >= TimeSpan.Zero ? "+" : "-";
         putWorkerInfo.expired_health_check = pastTime2.ToString("yyyy-MM-ddTHH:mm:ss" + PM + hr + ":" + mn);
         putWorkerInfo.qualification = worker.qualification;
         putWorkerInfo.emergency_contact_number = worker.emergency_contact_number;
@@ -416,6 +425,8 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         // retaken.
         putWorkerInfo.face = offFaceTexTemp.EncodeToJPG();
         putWorkerInfo.face_mask = onFaceTexTemp.EncodeToJPG();
+        Destroy(offFaceTexTemp);
+        Destroy(onFaceTexTemp);
 
 
         Error.SetActive(false);

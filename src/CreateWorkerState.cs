@@ -266,12 +266,18 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
 
     public byte[] GetProfileImageBytes()
     {
-        Texture2D tex = new Texture2D(112, 112, TextureFormat.RGB24, false);
-        Rect rect = new Rect(0, 0, tex.width, tex.height);
-        ProfileImage.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
-
         if(PlayerPrefs.GetInt("CreateWorker-PictureTaken", 0) == 1)
         {
+            // A texture made here before is held only by the sprite replaced below; profileImageTex
+            // stays, as the check screen shows it too.
+            if (ProfileImage.sprite != null && ProfileImage.sprite.texture != profileImageTex)
+            {
+                Destroy(ProfileImage.sprite.texture);
+                Destroy(ProfileImage.sprite);
+            }
+            Texture2D tex = new Texture2D(112, 112, TextureFormat.RGB24, false);
+            Rect rect = new Rect(0, 0, tex.width, tex.height);
+            ProfileImage.sprite = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f));
             tex.LoadRawTextureData(profileImageBytes);
             tex.Apply();
             return tex.EncodeToJPG();
@@ -285,6 +291,7 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
     public byte[] GetMaskImageBytes()
     {
         Texture2D tex = new Texture2D(112, 112, TextureFormat.RGB24, false);
+        Destroy(tex); // only encoded here; it goes at the end of the frame
 
         if (PlayerPrefs.GetInt("CreateWorker-PictureTaken", 0) == 1)
         {
@@ -318,10 +325,13 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
         var localTime = System.TimeZone.CurrentTimeZone;
         string hour_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("hh");
         string minute_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("mm");
-        string gap = localTime.GetUtcOffset(CurrentDateTime) > System.TimeSpan.Zero ? "+" : "-";
+        string gap = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
         workerPostForm.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
 
         System.DateTime ExpireDateTime = new System.DateTime(2030, 12, 31, 23, 59, 59);
+        hour_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("hh");
+        minute_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("mm");
+        gap = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
         workerPostForm.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
 
         workerPostForm.qualification = "";
@@ -358,10 +368,13 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
         var localTime = System.TimeZone.CurrentTimeZone;
         string hour_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("hh");
         string minute_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("mm");
-        string gap = localTime.GetUtcOffset(CurrentDateTime) > System.TimeSpan.Zero ? "+" : "-";
+        string gap = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
         post.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
 
         System.DateTime ExpireDateTime = new System.DateTime(2030, 12, 31, 23, 59, 59);
+        hour_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("hh");
+        minute_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("mm");
+        gap = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
         post.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
 
         post.qualification = "";

@@ -34,6 +34,8 @@ namespace UnityEngine.Events
 
         protected void AddRuntime(Delegate d) { if (d != null) runtime.Add(d); }
         protected void RemoveRuntime(Delegate d) { int i = runtime.LastIndexOf(d); if (i >= 0) runtime.RemoveAt(i); }
+        /// <summary>Removes the runtime listeners; the persistent ones stay, as in Unity.</summary>
+        public void RemoveAllListeners() => runtime.Clear();
 
         // Persistent calls first, then the runtime listeners, as Unity does. Exceptions go to the caller.
         protected void InvokeAll(bool hasEventArg, object eventArg, Action<Delegate> callRuntime)
