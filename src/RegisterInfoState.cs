@@ -211,11 +211,14 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
         }
         else
         {
+            // The sprite and its texture were made here and nothing else holds them.
+            if (ProfileImage.sprite != null) { Destroy(ProfileImage.sprite.texture); Destroy(ProfileImage.sprite); }
             ProfileImage.sprite = null;
             WorkerName.input.text = "";
             CompanyName.input.value = 0;
             dateOfEntryCal.Init();
             EmergencyContactNumber.input.text = "";
+            Email.input.text = "";
 
             print("Selected worker id : " + selectedWorker.id);
 
@@ -236,6 +239,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
     {
         Texture2D texture2D = new Texture2D(112, 112, TextureFormat.RGB24, false);
         var rect = new Rect(0, 0, texture2D.width, texture2D.height);
+        if (ProfileImage.sprite != null) { Destroy(ProfileImage.sprite.texture); Destroy(ProfileImage.sprite); }
         ProfileImage.sprite = Sprite.Create(texture2D, rect, new Vector2(0.5f, 0.5f));
         if (mode == 1)
         {
@@ -268,6 +272,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
             texture2D.LoadImage(image);
             texture2D.Apply();
         }
+        Destroy(texture2D);
         maskImageBytes = image.Clone() as byte[];
     }
     /// <summary>
@@ -278,6 +283,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
     {
         Texture2D texture2D = new Texture2D(112, 112, TextureFormat.RGB24, false);
         var rect = new Rect(0, 0, texture2D.width, texture2D.height);
+        if (ProfileImage.sprite != null) { Destroy(ProfileImage.sprite.texture); Destroy(ProfileImage.sprite); }
         ProfileImage.sprite = Sprite.Create(texture2D, rect, new Vector2(0.5f, 0.5f));
 
         // When this is 1, profileImageBytes must hold raw RGB24 data; otherwise the stored server
@@ -306,6 +312,8 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
     public byte[] GetMaskImageBytes()
     {
         Texture2D texture2D = new Texture2D(112, 112, TextureFormat.RGB24, false);
+        // Destroy takes effect at the end of the frame, after the encoding below.
+        Destroy(texture2D);
 
         if (PlayerPrefs.GetInt("RegisterInfo-PictureTaken", 0) == 1)
         {
@@ -348,9 +356,9 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
             {
                 RetakeButtonText.text = "Retake";
                 UpdateProfileImage(worker.face,0);
-                // Only face is checked, so face_mask is assumed to be present whenever a face
-                // exists.
-                UpdateMaskImage(worker.face_mask,0);
+                // A worker may have a face but no face_mask.
+                if (worker.face_mask != null)
+                    UpdateMaskImage(worker.face_mask,0);
 
             }
         }
@@ -395,7 +403,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
     }
     public void UpdateWorkerInfo()
     {
-        if (!inputValidityInspector.CheckAllValidities())
+        if (!inputValidityInspector.CheckAllValidities() || CompanyName.input.value == 0)
         {
             print("Invalid Input Detected");
             return;
@@ -407,8 +415,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
         PUT_WorkerInfo info = new PUT_WorkerInfo();
         info.id = worker.id;
         info.name = WorkerName.GetValidText;
-        // The -1 undoes the placeholder offset. If the placeholder (0) is still selected, this
-        // index becomes -1 and throws.
+        // The -1 undoes the placeholder offset; the placeholder (0) itself is refused above.
         info.company_id = companylist[CompanyName.input.value - 1].id;
         info.email = Email.GetValidText; ;
 
@@ -420,10 +427,10 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
 
         TimeZone localZone = TimeZone.CurrentTimeZone;
         // The "hh" and "mm" parts of the offset carry no sign, so the sign is added separately. A
-        // +9h zone gives "...T23:59:59+09:00". A zero offset gets "-", which gives "-00:00".
+        // +9h zone gives "...T23:59:59+09:00" and a zero offset "+00:00".
         string hr = localZone.GetUtcOffset(dt).ToString("hh");
         string min = localZone.GetUtcOffset(dt).ToString("mm");
-        string sign = localZone.GetUtcOffset(dt) > TimeSpan.Zero ? "+" : "-";
+        string sign = localZone.GetUtcOffset(dt) >= TimeSpan.Zero ? "+" : "-";
         info.date_of_entry = dt.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hr + ":" + min);
         info.expired_health_check = worker.expired_health_check;
 
