@@ -40,7 +40,7 @@ public class DepartmentListCreator : MonoBehaviour
         // Row 0 sits at 80, and each next row is 50 lower. For example, index 2 gives -100 + 80 =
         // -20.
         float posY = (-index * itemHeight) + (itemHeight + 30);
-        var position = new Vector3(SpawnPoint.position.x, posY, SpawnPoint.position.z);
+        var position = new Vector3(0, posY, 0);
 
         var spawnItem = Instantiate(item, position, SpawnPoint.rotation);
 

@@ -156,7 +156,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
     void IStateMachine.Init()
     {
         // A full reset happens only after leaving with mode 2. Mode 1 returns just refetch, which
-        // rebuilds the list but keeps the search text.
+        // rebuilds the list filtered by the search text it keeps.
         if(disposeMode == 2)
         {
 
@@ -174,6 +174,8 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
             prevPid = DepartmentItemPrefab.selectedPrefabId;
 
             NextButtonText.color = new Color32(200, 200, 200, 255);
+            NextButton.image.color = new Color32(255, 255, 255, 255);
+            Arrow1.color = new Color32(157, 157, 157, 255);
 
             gameObject.SetActive(true);
         }
@@ -332,6 +334,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
                 //create new from start to end
                 companyList = result.companylist;
                 UpdateScrollWithDropdown();
+                UpdateScrollWithSearchString();
 
                 print("COMPANY ID LISTED");
                 // The screen is made interactive only after a successful load. Error codes leave

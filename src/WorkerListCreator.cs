@@ -41,7 +41,7 @@ public class WorkerListCreator : MonoBehaviour
     {
         // The first row sits at 80, and each later row steps down by 50.
         float posY = (-index * itemHeight) + (itemHeight + 30);
-        var position = new Vector3(SpawnPoint.position.x, posY, SpawnPoint.position.z);
+        var position = new Vector3(0, posY, 0);
 
         var spawnItem = Instantiate(item, position, SpawnPoint.rotation);
 

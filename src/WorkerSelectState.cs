@@ -170,22 +170,28 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
     void IStateMachine.Init()
     {
         // Both requests are asynchronous. The dropdown options and the worker list fill in later,
-        // and the worker callback rebuilds the scroll itself.
+        // and each callback rebuilds the scroll, so the one that comes last builds it from both.
+        cachedError = "";
         GetCompanyList();   // Get CompanyList from Server and Setup CompanyDropdown
         currentPickedCompanyIdx = 0;
 
         currentSearchString = "";
         GetWorkerList(0); // Get WorkerList from Server
 
-        print("Saved currentPickedCompanyIdx :" + PlayerPrefs.GetInt(" "));
+        print("Saved currentPickedCompanyIdx :" + PlayerPrefs.GetInt("CurrentPickedCompanyIdx", 0));
 
         // Restores the department saved by the button handlers. Until the company list arrives,
-        // the index may point past the options, which is why Update and UpdateScrollWithDropdown
+        // the index may point past companyList, which is why Update and UpdateScrollWithDropdown
         // check ranges.
         CompanyPickDropdown.input.value = PlayerPrefs.GetInt("CurrentPickedCompanyIdx", 0);
 
         prevPid = WorkerItemPrefab.selectedPrefabId;
         NextButtonText.color = new Color32(200, 200, 200, 255);
+        EditInfoButton.image.color = new Color32(157, 157, 157, 255);
+        Circle1.color = new Color32(157, 157, 157, 255);
+        Circle2.color = new Color32(157, 157, 157, 255);
+        NextButton.image.color = new Color32(255, 255, 255, 255);
+        Arrow1.color = new Color32(157, 157, 157, 255);
         gameObject.SetActive(true);
 
 
@@ -217,7 +223,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
             }
 
         }
-        else
+        else if (CompanyPickDropdown.input.value <= companyList.Count)
         {
             // Index 0 is the hint option, so the value is shifted down by one to reach
             // companyList.
@@ -382,7 +388,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
         NetworkManager.inst.GetCompanyList((ref GET_CompanyList result) =>
         {
             string valid = result.result.code;
-            cachedError = result.result.code;
+            if (!valid.Equals("FACE-F0000")) cachedError = valid;
             // FACE-F0000 is the success code; every other code shows the error panel.
             if (valid.Equals("FACE-F0000"))
             {
@@ -410,6 +416,8 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
                     CompanyPickDropdown.options.Add(new Dropdown.OptionData(item.name));
                     companyIdList.Add(item.id);
                 }
+                UpdateScrollWithDropdown();
+                UpdateScrollWithSearchString();
                 GetComponent<CanvasGroup>().interactable = true;
             }
             else if (valid.Equals("FACE-F0002") || valid.Equals("FACE-F0009"))
@@ -452,7 +460,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
         NetworkManager.inst.GetWorkerList(listType, (ref WorkerListResult result) =>
         {
             string valid = result.result.code;
-            cachedError = result.result.code;
+            if (!valid.Equals("FACE-F0000")) cachedError = valid;
             if (valid.Equals("FACE-F0000"))
             {
                 workerList.Clear();

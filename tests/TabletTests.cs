@@ -1,6 +1,11 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Alchera;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,6 +37,42 @@ public class TabletTests
 
     static string Rows(string list, string field) => string.Join(",", GameObject.Find(list).transform.Cast<Transform>()
         .Where(t => t.gameObject.activeSelf).Select(t => t.Find(field).GetComponent<Text>().text));
+
+    // A screen-space canvas lies at the screen's centre, so no list's spawn point is at the world origin.
+    static void CanvasOnScreen() => GameObject.Find("Canvas").transform.position = new Vector3(540, 960, 0);
+
+    static float X(string name) => GameObject.Find(name).transform.position.x;
+
+    /// <summary>A loopback relay to the stand-in API server that holds GET /company back until `go` completes.</summary>
+    static HttpListener Relay(Driver d, Task go, out string url)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var relay = new HttpListener();
+        relay.Prefixes.Add(url + "/");
+        relay.Start();
+        var http = new HttpClient();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                var c = await relay.GetContextAsync();
+                _ = Task.Run(async () =>
+                {
+                    if (c.Request.Url.AbsolutePath == "/company") await go;
+                    var m = new HttpRequestMessage(HttpMethod.Get, d.Url + c.Request.Url.PathAndQuery);
+                    m.Headers.Add("Authorization", c.Request.Headers["Authorization"]);
+                    var r = await http.SendAsync(m);
+                    c.Response.StatusCode = (int)r.StatusCode;
+                    await r.Content.CopyToAsync(c.Response.OutputStream);
+                    c.Response.Close();
+                });
+            }
+        });
+        return relay;
+    }
 
     static string Face(int x, int y, int w = 200, int h = 200) => $"{{\"x\":{x},\"y\":{y},\"width\":{w},\"height\":{h}}}";
 
@@ -91,10 +132,13 @@ public class TabletTests
     public void WorkerSelectionFiltersSelectsAndLeaves()
     {
         using var d = SignedIn();
+        CanvasOnScreen();
         F.ChangeState(F.SelectWorkerState);
         d.Until(() => Driver.Get<Dropdown>("SelectWorker/CompanyPickDropdown").options.Count == 4);
         d.Do("pick SelectWorker/CompanyPickDropdown 1");
         d.Until(() => Rows("WorkerList", "NameText") == "Taro Yamada,John Smith");
+        d.UntilShown("WorkerRow2");
+        Assert.Equal(X("WorkerList"), X("WorkerRow2"));
         d.Do("type SelectWorker/NameSearchInputField sMiTh");
         d.Until(() => Rows("WorkerList", "NameText") == "John Smith" && Driver.Shown("WorkerRow1"));
         d.Do("click WorkerRow1");
@@ -112,8 +156,11 @@ public class TabletTests
     public void DepartmentListSearchAndAdd()
     {
         using var d = SignedIn();
+        CanvasOnScreen();
         F.ChangeState(F.SelectDepartmentState);
         d.Until(() => Rows("DepartmentList", "CompanyNameText") == "Building,Electrical,Cleaning");
+        d.UntilShown("DepartmentRow3");
+        Assert.Equal(X("DepartmentList"), X("DepartmentRow3"));
         d.Do("type SelectDepartment/NameSearchInputField LEC");
         d.Until(() => Rows("DepartmentList", "CompanyNameText") == "Electrical");
         d.Do("type SelectDepartment/NameSearchInputField", "click AddDepartmentButton", "click AddDepartment/SaveButton");
@@ -204,6 +251,26 @@ public class TabletTests
         Assert.StartsWith("Error Code: WWW-NETWORKERROR\nUnknown Error.", Driver.Text("SelectWorker/Error/ErrorMsgbody"));
         d.Do("click SelectWorker/Error/BackToHomeButton");
         Assert.Same(F.LoginState, F.currentState);
+    }
+
+    [Fact] // rule (R4): a restored department (the dropdown still holding a scene's default options) is listed when the company list comes after the workers
+    public void RestoredDepartmentIsListedWhenTheCompanyListComesLast()
+    {
+        using var d = SignedIn();
+        var go = new TaskCompletionSource();
+        using var relay = Relay(d, go.Task, out NetworkManager.inst.URL);
+        var dropdown = F.SelectWorker.GetComponentInChildren<Dropdown>();
+        foreach (var o in "ABC") dropdown.options.Add(new Dropdown.OptionData("Option " + o));
+        PlayerPrefs.SetInt("CurrentPickedCompanyIdx", 2);
+        var log = new StringWriter();
+        var stderr = Console.Error;
+        Console.SetError(log);
+        F.ChangeState(F.SelectWorkerState);
+        Host.Run(1);
+        Console.SetError(stderr);
+        Assert.DoesNotContain("OutOfRange", log.ToString());
+        go.SetResult();
+        d.Until(() => Rows("WorkerList", "NameText") == "Hanako Sato", 5);
     }
 
     [Fact] // rule: CheckFaceIsInBox -- one face only, box centre (half sizes truncated) in x [214.4, 425.6), y [160.8, 319.2) of 640 x 480
