@@ -34,6 +34,9 @@ public class CreateFinishState : MonoBehaviour, IStateMachine
     void IStateMachine.Init()
     {
         print("CreateFinishState Init Start");
+        // The worker is registered, so the photo flags of its screens are cleared for the next one.
+        ResetCreateWorkerState();
+        ResetCheckWorkerInfoState();
         this.gameObject.SetActive(true);
         print("CreateFinishState Init fin");
     }
