@@ -204,18 +204,25 @@ public class SearchWorkerState : MonoBehaviour, IStateMachine
     }
 
     /// <summary>
-    /// Expects a dropdown value of at least 1: value 0 would give index -1 and fail the list
-    /// lookups.
+    /// Rebuilds the list for the picked company. An out-of-range index, including 0 for the hint,
+    /// empties the list.
     /// </summary>
     public void UpdateScrollWithDropdown()
     {
         currentPickedCompanyIdx = CompanyPickDropdown.input.value;
         int index = currentPickedCompanyIdx - 1;
 
-        string selectedCompanyName = companyList[index].name;
-        pickedCompanyId = companyIdList[index];
+        if (index >= 0 && index < companyList.Count && index < companyIdList.Count)
+        {
+            string selectedCompanyName = companyList[index].name;
+            pickedCompanyId = companyIdList[index];
         
-        GetSelectedCompanyWorkers(selectedCompanyName);
+            GetSelectedCompanyWorkers(selectedCompanyName);
+        }
+        else
+        {
+            workerOfSelectedCompany.Clear();
+        }
 
         // A copy, so filtering currentShowingWorker later never empties the company list itself.
         currentShowingWorker = workerOfSelectedCompany.ToList();

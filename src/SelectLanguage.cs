@@ -53,8 +53,8 @@ public class SelectLanguage : MonoBehaviour
 
     void Start()
     {
-        // Always writes English (1) on start, replacing whatever language was stored earlier.
-        PhotoLangMode = 1;
+        // Keeps the language stored earlier and writes English (1) when none was stored.
+        PhotoLangMode = PlayerPrefs.GetInt("LanguageMode", 1);
         PlayerPrefs.SetInt("LanguageMode", PhotoLangMode);
     }
 

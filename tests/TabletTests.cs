@@ -253,6 +253,19 @@ public class TabletTests
         Assert.Same(F.LoginState, F.currentState);
     }
 
+    [Fact] // rule (R4): the language stored earlier (Japanese, 0) is kept when the scene starts, so the department hint shows it
+    public void StoredLanguageIsKeptOnStart()
+    {
+        string prefs = Path.Combine(Directory.CreateTempSubdirectory("tablet").FullName, "prefs.json");
+        File.WriteAllText(prefs, "{\"ints\":{\"LanguageMode\":0}}");
+        using var d = new Driver("registration", prefsFile: prefs);
+        d.Do("type ID admin", "type Password admin1234", "click LoginButton");
+        d.UntilShown("LicenseExpired");
+        F.ChangeState(F.SelectWorkerState);
+        Host.Step();
+        Assert.Equal("登録会社選択..", Driver.Get<Dropdown>("SelectWorker/CompanyPickDropdown").captionText.text);
+    }
+
     [Fact] // rule (R4): a restored department (the dropdown still holding a scene's default options) is listed when the company list comes after the workers
     public void RestoredDepartmentIsListedWhenTheCompanyListComesLast()
     {
