@@ -373,6 +373,8 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
     public void PutWorkerInfo()
     {
         print("PUT WORKER INFO");
+        // The photos taken for this worker are sent below, so the next POST does not send them again.
+        PlayerPrefs.SetInt("Profile Oneshot", 0);
         Texture2D offFaceTexTemp = new Texture2D(112, 112, TextureFormat.RGB24, false);
         offFaceTexTemp.LoadRawTextureData(TextureToImageData.inst.offMaskFaceImage);
         print(TextureToImageData.inst.offMaskFaceImage);
