@@ -96,7 +96,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
 
     /// <summary>
     /// Does nothing unless every registered input passes its check. After that, the loading screen
-    /// stays up until cb hides it.
+    /// stays up until ProcessPostCompanyResult hides it.
     /// </summary>
     public void RegisterCompany()
     {
@@ -121,7 +121,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
         ErrorMsgTitle.SetActive(true);
         ErrorMsgbody.gameObject.SetActive(true);
 
-        NetworkManager.inst.PostCompany(ref company, cb);
+        NetworkManager.inst.PostCompany(ref company, ProcessPostCompanyResult);
     }
 
 
@@ -129,7 +129,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
     /// Runs when the company post returns. Its first step always clears the loading screen so the
     /// error panel is reachable.
     /// </summary>
-    private void cb(ref Result result)
+    private void ProcessPostCompanyResult(ref Result result)
     {
         LoadingScreen.SetActive(false);
         var code = cachedError = result.result.code;

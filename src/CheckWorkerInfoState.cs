@@ -368,7 +368,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
 
         ExistErrorMsgTitle.SetActive(false);
         ExistErrorMsgBody.SetActive(false);
-        NetworkManager.inst.PostWorkerInfo(ref postWorkerForm, cf);
+        NetworkManager.inst.PostWorkerInfo(ref postWorkerForm, ProcessPostWorkerInfoResult);
     }
     public void PutWorkerInfo()
     {
@@ -438,7 +438,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
 
         ExistErrorMsgTitle.SetActive(false);
         ExistErrorMsgBody.SetActive(false);
-        NetworkManager.inst.PutWorkerInfo(ref putWorkerInfo, cg);
+        NetworkManager.inst.PutWorkerInfo(ref putWorkerInfo, ProcessPutWorkerInfoResult);
     }
     void Start()
     {
@@ -453,7 +453,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
     /// Handles the POST result. Success clears the picture and moves to the finish state, while
     /// RENVIRIX-W0008 switches to the "already exists" panel instead of the generic text.
     /// </summary>
-    private void cf(ref Result result)
+    private void ProcessPostWorkerInfoResult(ref Result result)
     {
         LoadingScreen.SetActive(false);
         var code = cachedError = result.result.code;
@@ -500,10 +500,10 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         }
     }
     /// <summary>
-    /// Handles the PUT result with the same code branches as cf, except that success moves to the
+    /// Handles the PUT result with the same code branches as ProcessPostWorkerInfoResult, except that success moves to the
     /// update-finish state.
     /// </summary>
-    private void cg(ref Result result)
+    private void ProcessPutWorkerInfoResult(ref Result result)
     {
         LoadingScreen.SetActive(false);
 
