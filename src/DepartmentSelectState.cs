@@ -226,10 +226,10 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
 
         // The button colours are repainted only when the selection changes, with dark for a valid
         // pick and grey for none (below 0).
-        int tmp = DepartmentItemPrefab.selectedPrefabId;
-        if (tmp != prevPid) {
-            prevPid = tmp;
-            if (tmp >= 0)
+        int pid = DepartmentItemPrefab.selectedPrefabId;
+        if (pid != prevPid) {
+            prevPid = pid;
+            if (pid >= 0)
             {
                 NextButtonText.color = new Color32(0, 0, 0, 255);
                 NextButton.image.color = new Color32(0, 0, 0, 255);

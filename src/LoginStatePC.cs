@@ -139,11 +139,11 @@ public class LoginStatePC : MonoBehaviour, IStateMachine
             }
             else
             {
-                string errorCode = string.Format("Login error {0} : {1}", result.code, result.expire);
+                string errorString = string.Format("Login error {0} : {1}", result.code, result.expire);
 
-                // Drops the last character of the formatted message; errorCode always has at least
-                // one character.
-                Error.text = errorCode.Remove(errorCode.Length - 1);
+                // Drops the last character of the formatted message; errorString always has at
+                // least one character.
+                Error.text = errorString.Remove(errorString.Length - 1);
             }
         });
     }

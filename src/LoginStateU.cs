@@ -193,10 +193,10 @@ public class LoginStateU : MonoBehaviour, IStateMachine
                 {
                     // A hit whose object is not in the list gives -1, and the loop moves on to the
                     // next hit.
-                    var chactResult = selectableUIList.FindIndex(0, x => x == result.gameObject.GetComponent<Selectable>());
-                    if (chactResult >= 0)
+                    var idx = selectableUIList.FindIndex(0, x => x == result.gameObject.GetComponent<Selectable>());
+                    if (idx >= 0)
                     {
-                        currentSelectUIIdx = chactResult;
+                        currentSelectUIIdx = idx;
                         break;
                     }
                 }

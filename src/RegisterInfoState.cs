@@ -507,9 +507,9 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
             companylist = result.companylist;
             // The first option is the placeholder, so option indexes run one ahead of companylist
             // indexes.
-            foreach (_Company _ in result.companylist)
+            foreach (_Company company in result.companylist)
             {
-                CompanyName.options.Add(new Dropdown.OptionData(_.name));
+                CompanyName.options.Add(new Dropdown.OptionData(company.name));
             }
             GetComponent<CanvasGroup>().interactable = true;
         }

@@ -208,13 +208,13 @@ public class ResultStateU : MonoBehaviour, IStateMachine
         int tempHour3 = Int32.Parse(tempDate3.Substring(11, 2));
         int tempMin3 = Int32.Parse(tempDate3.Substring(14, 2));
         int tempSec3 = Int32.Parse(tempDate3.Substring(17, 2));
-        DateTime timeSTamp = new DateTime(tempYear3, tempMonth3, tempDay3, tempHour3, tempMin3, tempSec3).ToLocalTime();
+        DateTime timeStamp = new DateTime(tempYear3, tempMonth3, tempDay3, tempHour3, tempMin3, tempSec3).ToLocalTime();
 
         // Uses a 12-hour clock with the AM/PM marker in its own text, and "ddd" appends the
         // abbreviated day name, both in the current culture; 14:07 shows "02:07" with marker "PM".
-        EntryTime.text = timeSTamp.ToString("hh:mm");
-        EntryDay.text = timeSTamp.ToString("yyyy-MM-dd ddd");
-        AMPM.text = timeSTamp.ToString("tt");
+        EntryTime.text = timeStamp.ToString("hh:mm");
+        EntryDay.text = timeStamp.ToString("yyyy-MM-dd ddd");
+        AMPM.text = timeStamp.ToString("tt");
 
     }
     void IStateMachine.DetectYESAction(ref FaceLib.Context context, ref FaceData face) { }

@@ -10,10 +10,10 @@ public class Scroll : MonoBehaviour
         RectTransform itemRectTransform = itemPrefab.GetComponent<RectTransform>();
         RectTransform viewPortRectTransform = gameObject.GetComponent<RectTransform>();
 
-        float itemHeight = viewPortRectTransform.rect.width;
+        float itemWidth = viewPortRectTransform.rect.width;
         // Scales the row height by the same ratio as the width. For example, a 200x40 prefab in a
         // 400-wide viewport becomes 80 tall.
-        float factor = itemHeight / itemRectTransform.rect.width;
+        float factor = itemWidth / itemRectTransform.rect.width;
 
         //item height
         float newItemHeight = itemRectTransform.rect.height * factor;
@@ -41,7 +41,7 @@ public class Scroll : MonoBehaviour
 
             rectTransformRowObject.offsetMin = new Vector2(itemLeft, itemTop - newItemHeight);
 
-            itemLeft = rectTransformRowObject.offsetMin.x + itemHeight;
+            itemLeft = rectTransformRowObject.offsetMin.x + itemWidth;
             itemTop = rectTransformRowObject.offsetMin.y + newItemHeight;
 
             rectTransformRowObject.offsetMax = new Vector2(itemLeft, itemTop);

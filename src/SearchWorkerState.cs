@@ -294,8 +294,8 @@ public class SearchWorkerState : MonoBehaviour, IStateMachine
         {
             // Kept in cachedError so BackToHomeButton can choose its destination by the last
             // server code.
-            var tm = cachedError = result.result.code;
-            if (tm.Equals("FACE-F0000"))
+            var code = cachedError = result.result.code;
+            if (code.Equals("FACE-F0000"))
             {
                 CompanyPickDropdown.options.Clear();
 
@@ -315,28 +315,28 @@ public class SearchWorkerState : MonoBehaviour, IStateMachine
                 companyIdList.Clear();
                 
                 print("COMPANY ID LISTED");
-                foreach (var i in result.companylist)
+                foreach (var company in result.companylist)
                 {
-                    CompanyPickDropdown.options.Add(new Dropdown.OptionData(i.name));
-                    companyIdList.Add(i.id);
+                    CompanyPickDropdown.options.Add(new Dropdown.OptionData(company.name));
+                    companyIdList.Add(company.id);
                 }
                 // The panel accepts input only after a successful reply.
                 GetComponent<CanvasGroup>().interactable = true;
             }
-            else if (tm.Equals("FACE-F0002") || tm.Equals("FACE-F0009"))
+            else if (code.Equals("FACE-F0002") || code.Equals("FACE-F0009"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + tm + "\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\n" + result.result.message + "\n\n");
             }
-            else if (tm.Equals("FACE-F0006") || tm.Equals("FACE-F0007") || tm.Equals("FACE-F0008") || tm.Equals("FACE-F0010"))
+            else if (code.Equals("FACE-F0006") || code.Equals("FACE-F0007") || code.Equals("FACE-F0008") || code.Equals("FACE-F0010"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + tm + "\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\n" + result.result.message + "\n\n");
             }
             else
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + tm + "\nUnknown Error.\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\nUnknown Error.\n" + result.result.message + "\n\n");
             }
         });
     }
@@ -351,28 +351,28 @@ public class SearchWorkerState : MonoBehaviour, IStateMachine
         print("ListType : " + listType);
         NetworkManager.inst.GetWorkerList(listType, (ref WorkerListResult result) =>
         {
-            var sm = cachedError = result.result.code;
-            if (sm.Equals("FACE-F0000"))
+            var code = cachedError = result.result.code;
+            if (code.Equals("FACE-F0000"))
             {
                 workerList.Clear();
                 workerList = result.workerlist;
                 UpdateScrollWithDropdown();
                 GetComponent<CanvasGroup>().interactable = true;
             }
-            else if (sm.Equals("FACE-F0002") || sm.Equals("FACE-F0009"))
+            else if (code.Equals("FACE-F0002") || code.Equals("FACE-F0009"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + sm + "\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\n" + result.result.message + "\n\n");
             }
-            else if (sm.Equals("FACE-F0006") || sm.Equals("FACE-F0007") || sm.Equals("FACE-F0008") || sm.Equals("FACE-F0010"))
+            else if (code.Equals("FACE-F0006") || code.Equals("FACE-F0007") || code.Equals("FACE-F0008") || code.Equals("FACE-F0010"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + sm + "\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\n" + result.result.message + "\n\n");
             }
             else
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = ("Error Code: " + sm + "\nUnknown Error.\n" + result.result.message + "\n\n");
+                ErrorMsgbody.text = ("Error Code: " + code + "\nUnknown Error.\n" + result.result.message + "\n\n");
             }
         });
     }

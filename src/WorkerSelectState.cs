@@ -250,13 +250,13 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
 
 
 
-        int p = WorkerItemPrefab.selectedPrefabId;
+        int pid = WorkerItemPrefab.selectedPrefabId;
 
         // Recolours the buttons only when the selection changes, not on every frame.
-        if (p != prevPid)
+        if (pid != prevPid)
         {
-            prevPid = p;
-            if (p >= 0)
+            prevPid = pid;
+            if (pid >= 0)
             {
                 NextButtonText.color = new Color32(0, 0, 0, 255);
                 EditInfoButton.image.color = new Color32(118, 171, 214, 255);
@@ -387,10 +387,10 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
         Error.SetActive(false);
         NetworkManager.inst.GetCompanyList((ref GET_CompanyList result) =>
         {
-            string valid = result.result.code;
-            if (!valid.Equals("FACE-F0000")) cachedError = valid;
+            string code = result.result.code;
+            if (!code.Equals("FACE-F0000")) cachedError = code;
             // FACE-F0000 is the success code; every other code shows the error panel.
-            if (valid.Equals("FACE-F0000"))
+            if (code.Equals("FACE-F0000"))
             {
                 CompanyPickDropdown.options.Clear();
                 if (PlayerPrefs.GetInt("LanguageMode", 0) == 0)
@@ -420,30 +420,30 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
                 UpdateScrollWithSearchString();
                 GetComponent<CanvasGroup>().interactable = true;
             }
-            else if (valid.Equals("FACE-F0002") || valid.Equals("FACE-F0009"))
+            else if (code.Equals("FACE-F0002") || code.Equals("FACE-F0009"))
             {
                 
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\n" + result.result.message + "\n\n";
             }
-            else if (valid.Equals("FACE-F0006") || valid.Equals("FACE-F0007") || valid.Equals("FACE-F0008"))
+            else if (code.Equals("FACE-F0006") || code.Equals("FACE-F0007") || code.Equals("FACE-F0008"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\n" + result.result.message + "\n\n";
             }
-            else if (valid.Equals("FACE-F0010"))
+            else if (code.Equals("FACE-F0010"))
             {
                 Error.SetActive(true);
                 // Drops the first 39 characters and the last character of the server message; a
                 // message shorter than 39 characters throws here.
                 string msg = "API Server Error : " + result.result.message.Substring(39);
                 msg = msg.Remove(msg.Length - 1);
-                ErrorMsgbody.text = "Error Code: " + valid + "\n" + msg + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\n" + msg + "\n\n";
             }
             else
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\nUnknown Error.\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\nUnknown Error.\n" + result.result.message + "\n\n";
 
             }
         });
@@ -459,9 +459,9 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
 
         NetworkManager.inst.GetWorkerList(listType, (ref WorkerListResult result) =>
         {
-            string valid = result.result.code;
-            if (!valid.Equals("FACE-F0000")) cachedError = valid;
-            if (valid.Equals("FACE-F0000"))
+            string code = result.result.code;
+            if (!code.Equals("FACE-F0000")) cachedError = code;
+            if (code.Equals("FACE-F0000"))
             {
                 workerList.Clear();
                 // Replaced by the server list; the previous list object is not reused.
@@ -471,20 +471,20 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
                 UpdateScrollWithDropdown();
                 GetComponent<CanvasGroup>().interactable = true;               
             }
-            else if (valid.Equals("FACE-F0002") || valid.Equals("FACE-F0009"))
+            else if (code.Equals("FACE-F0002") || code.Equals("FACE-F0009"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\n" + result.result.message + "\n\n";
             }
-            else if (valid.Equals("FACE-F0006") || valid.Equals("FACE-F0007") || valid.Equals("FACE-F0008") || valid.Equals("FACE-F0010"))
+            else if (code.Equals("FACE-F0006") || code.Equals("FACE-F0007") || code.Equals("FACE-F0008") || code.Equals("FACE-F0010"))
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\n" + result.result.message + "\n\n";
             }
             else
             {
                 Error.SetActive(true);
-                ErrorMsgbody.text = "Error Code: " + valid + "\nUnknown Error.\n" + result.result.message + "\n\n";
+                ErrorMsgbody.text = "Error Code: " + code + "\nUnknown Error.\n" + result.result.message + "\n\n";
 
             }
 

@@ -199,13 +199,13 @@ namespace Alchera
         /// </summary>
         bool CheckFaceIsInBox(Vector3 point)
         {
-            float w = Screen.width * 0.5f * (1.0f + detectRatio);
-            float W = Screen.width * 0.5f * (1.0f - detectRatio);
-            float h = Screen.height * 0.5f * (1.0f + detectRatio);
-            float H = Screen.height * 0.5f * (1.0f - detectRatio);
+            float maxX = Screen.width * 0.5f * (1.0f + detectRatio);
+            float minX = Screen.width * 0.5f * (1.0f - detectRatio);
+            float maxY = Screen.height * 0.5f * (1.0f + detectRatio);
+            float minY = Screen.height * 0.5f * (1.0f - detectRatio);
 
-            if (point.x < w && point.x > W &&
-                point.y < h && point.y > H)
+            if (point.x < maxX && point.x > minX &&
+                point.y < maxY && point.y > minY)
             {
                 return true;
             }
