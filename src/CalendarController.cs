@@ -44,7 +44,6 @@ public class CalendarController : MonoBehaviour {
         // The guard stops repeated Init calls from creating a second set of cells; later calls
         // only reset the date and relabel.
         if(initializeFlag) {
-            var size = _item.transform.localPosition;
             _dateItems.Clear();
             for(int i = 0; i < _totalDateNum; i++) {
                 GameObject item = GameObject.Instantiate(_item, _body);
@@ -57,8 +56,8 @@ public class CalendarController : MonoBehaviour {
                 // anchor box is one seventh wide and one sixth tall; for i = 8 that is anchors
                 // (1/7, 4/6) to (2/7, 5/6). The zero offsets make each cell fill its anchor box
                 // exactly.
-                item.GetComponent<RectTransform>().anchorMin = new Vector2((int)(i % 7) / 7f, (float)(1 - (int)(i / 7) % 6 / 6f - 1f / 6f));
-                item.GetComponent<RectTransform>().anchorMax = new Vector2((int)(i % 7) / 7f + 1f / 7, 1 - (int)(i / 7) % 6 / 6f);
+                item.GetComponent<RectTransform>().anchorMin = new Vector2(i % 7 / 7f, 1 - i / 7 % 6 / 6f - 1f / 6f);
+                item.GetComponent<RectTransform>().anchorMax = new Vector2(i % 7 / 7f + 1f / 7, 1 - i / 7 % 6 / 6f);
                 _dateItems.Add(item);
             }
             this.initializeFlag = false;

@@ -73,18 +73,16 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
 
         AddDepartmentButton.onClick.AddListener(() => {
             disposeMode = 1;
-            int currentSelectedCompany = currentPickedCompanyIdx;
 
-            PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentSelectedCompany);
+            PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentPickedCompanyIdx);
 
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.AddDepartmentState);
         });
 
         BackButton.onClick.AddListener(() => {
             disposeMode = 2;
-            int currentSelectedCompany = currentPickedCompanyIdx;
 
-            PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentSelectedCompany);
+            PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentPickedCompanyIdx);
 
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.SelectWorkerState);
         });

@@ -84,10 +84,9 @@ public class LoginStateU : MonoBehaviour, IStateMachine
             );
         // Returns the raw text unchanged; GetValidText hands back whatever this returns.
         ID.formattingText =
-            new AdvancedInputField.FormattedText(
-                () => {
-                    return ID.input.text;
-                });
+            () => {
+                return ID.input.text;
+            };
         inputValidityInspector.advancedInputs.Add(ID);
 
         Password.checkList.Add
@@ -103,10 +102,9 @@ public class LoginStateU : MonoBehaviour, IStateMachine
                 }
             );
         Password.formattingText =
-            new AdvancedInputField.FormattedText(
-                () => {
-                    return Password.input.text;
-                });
+            () => {
+                return Password.input.text;
+            };
 
         inputValidityInspector.advancedInputs.Add(Password);
     }

@@ -20,7 +20,7 @@ public class PanelRatioManager : MonoBehaviour
         var widthHeightRatio = MaxWidthHeight.y / MaxWidthHeight.x;
         // On a 1920×1080 screen, 0.5625 is below 1.333, so the width becomes 810 with margins of
         // (1920−810)/2 = 555 on each side; taller screens fill the whole width.
-        if (((float)Screen.height / (float)Screen.width) > widthHeightRatio)
+        if (((float)Screen.height / Screen.width) > widthHeightRatio)
         {
             rt.offsetMin = new Vector2(0, 0);
             rt.offsetMax = new Vector2(1, 1);

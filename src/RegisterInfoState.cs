@@ -417,7 +417,7 @@ public class RegisterInfoState : MonoBehaviour, IStateMachine
         info.name = WorkerName.GetValidText;
         // The -1 undoes the placeholder offset; the placeholder (0) itself is refused above.
         info.company_id = companylist[CompanyName.input.value - 1].id;
-        info.email = Email.GetValidText; ;
+        info.email = Email.GetValidText;
 
         string datetime = dateOfEntryCal._target.text;
         int year = int.Parse(datetime.Substring(0, 4));

@@ -65,7 +65,7 @@ namespace Alchera
         {
             inst = this;
             initialBrightness = Screen.brightness;
-            Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             SetupStateMachine();
         }
