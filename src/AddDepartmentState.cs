@@ -72,7 +72,7 @@ public class AddDepartmentState : MonoBehaviour, IStateMachine
         // to login.
         BackToHomeButton.onClick.AddListener(() =>
         {
-            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = 2;
+            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = DisposeMode.All;
             ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).gameObject.SetActive(false);
             if(cachedError.Equals("FACE-F0010"))
             {

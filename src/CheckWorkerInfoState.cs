@@ -104,7 +104,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
 
         LogoutButton.onClick.AddListener(() =>
         {
-            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = 2;
+            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = DisposeMode.All;
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.LoginState);
         });
 
@@ -160,7 +160,7 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
             PlayerPrefs.SetInt("Register Oneshot", 0);
             ResetCreateWorkerState();
             ResetCheckWorkerInfoState();
-            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = 2;
+            ((DepartmentSelectState)FaceSceneBehavior.inst.SelectDepartmentState).disposeMode = DisposeMode.All;
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.HomeState);
         });
 

@@ -23,7 +23,7 @@ public class CreateDepartmentFinishState : MonoBehaviour, IStateMachine
         });
 
         LogoutButton.onClick.AddListener(() => {
-            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = 2;
+            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = DisposeMode.All;
             (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).gameObject.SetActive(false);
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.LoginState);
         });

@@ -19,13 +19,13 @@ public class CreateFinishState : MonoBehaviour, IStateMachine
 #if UNITY_2017_3_OR_NEWER
         ContinueButton.onClick.AddListener(() => {
             PlayerPrefs.SetInt("Register Oneshot", 0);
-            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = 2;
+            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = DisposeMode.All;
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.SelectWorkerState);
         });
 
         LogoutButton.onClick.AddListener(() => {
             PlayerPrefs.SetInt("Register Oneshot", 0);
-            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = 2;
+            (FaceSceneBehavior.inst.SelectDepartmentState as DepartmentSelectState).disposeMode = DisposeMode.All;
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.LoginState);
         });
 #endif

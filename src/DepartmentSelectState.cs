@@ -19,7 +19,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
     /// list and hides the screen. 1 keeps the screen's items and visibility, used when moving
     /// forward to a state that comes back here.
     /// </summary>
-    public int disposeMode = 2;//default mode
+    public int disposeMode = DisposeMode.All;//default mode
     string cachedNumber = "";//cache entered number
     string cachedError = "";
 
@@ -80,7 +80,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
         });
 
         BackButton.onClick.AddListener(() => {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
 
             PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentPickedCompanyIdx);
 
@@ -120,7 +120,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
         });
 
         BackToHomeButton.onClick.AddListener(() => {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             // Only the API server error returns home. Every other code, and the empty value before
             // any reply, goes back to login.
             if (cachedError.Equals("FACE-F0010")) //if server error
@@ -141,7 +141,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
         print("Setup Logout");
         LogoutButton.onClick.AddListener(() => {
             print("Logout Clicked");
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.LoginState);
         });
 
@@ -155,7 +155,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
     {
         // A full reset happens only after leaving with mode 2. Mode 1 returns just refetch, which
         // rebuilds the list filtered by the search text it keeps.
-        if(disposeMode == 2)
+        if(disposeMode == DisposeMode.All)
         {
 
             GetCompanyList();//Get Company List
@@ -250,7 +250,7 @@ public class DepartmentSelectState : MonoBehaviour, IStateMachine
 
         // In mode 1 the list items and search text survive, so the target state can return to the
         // same view. The error panel is always hidden.
-        if (disposeMode == 2)
+        if (disposeMode == DisposeMode.All)
         {
             creator.RemoveAllItems();
             NameSearchInputField.input.text = "";

@@ -55,7 +55,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
     /// 1 keeps the list and search text across Dispose so returning to this state restores it; 2
     /// clears them.
     /// </summary>
-    public int disposeMode = 2;
+    public int disposeMode = DisposeMode.All;
     string cachedNumber = "";
 
 
@@ -81,7 +81,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
 
         CreateWorkerButton.onClick.AddListener(() =>
         {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             print("CreateWorkerButton Clicked");
             PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentPickedCompanyIdx);
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.SelectDepartmentState);
@@ -89,7 +89,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
 
         BackButton.onClick.AddListener(() =>
         {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             print("BackButton Clicked");
             PlayerPrefs.SetInt("CurrentPickedCompanyIdx", currentPickedCompanyIdx);
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.HomeState);
@@ -133,7 +133,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
 
         BackToHomeButton.onClick.AddListener(() =>
         {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             // A FACE-F0010 error returns to Home; every other error code sends the user back to
             // Login.
             if (cachedError.Equals("FACE-F0010"))
@@ -153,7 +153,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
         print("Setup Logout");
         LogoutButton.onClick.AddListener(() =>
         {
-            disposeMode = 2;
+            disposeMode = DisposeMode.All;
             print("Logout Clicked");
             FaceSceneBehavior.inst.ChangeState(FaceSceneBehavior.inst.LoginState);
         });
@@ -282,7 +282,7 @@ public class WorkerSelectState : MonoBehaviour, IStateMachine
     {
         print("WorkerSelectState Dispose Start");
         // With mode 1 the list and search text stay for when this state comes back.
-        if (disposeMode == 2)
+        if (disposeMode == DisposeMode.All)
         {
             currentSearchString = "";
 
