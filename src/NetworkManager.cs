@@ -514,8 +514,7 @@ public class NetworkManager : MonoBehaviour
                     break;
 
                 default:
-                    // For unlisted codes, the string codes fill nothing.result. This assumes
-                    // WorkerResult's constructor creates result; otherwise this line throws.
+                    // For unlisted codes, the string codes fill nothing.result.
                     if (www.isHttpError)
                     {
                         nothing.result.code = "WWW-HTTPERROR";

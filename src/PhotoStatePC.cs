@@ -9,15 +9,15 @@ using UnityEngine.UI;
  */
 public class PhotoStatePC : MonoBehaviour, IStateMachine
 {
-    /// <summary>
-    /// Index layout of guideSprite is three sprites per language: +0 no face, +1 not facing the
-    /// camera, +2 facing the camera. Languages are selected through PhotoLangMode.
-    /// </summary>
     [SerializeField] Button BackButton;
     [SerializeField] Image faceGuide;
     [SerializeField] Image GuideText;
     [SerializeField] float detectionTimer;
     [SerializeField] RectTransform loadingLine;
+    /// <summary>
+    /// Index layout of guideSprite is three sprites per language: +0 no face, +1 not facing the
+    /// camera, +2 facing the camera. Languages are selected through PhotoLangMode.
+    /// </summary>
     [SerializeField] Sprite[] guideSprite;
     [SerializeField] float staringThreshold = 0.93f;
     private float currentTimer;

@@ -1,5 +1,5 @@
 /*
- * Runs the kiosk's screen flow from a stream of detected faces. Awake publishes the static inst,
+ * Runs the tablet's screen flow from a stream of detected faces. Awake publishes the static inst,
  * keeps the screen awake and binds one IStateMachine per CanvasGroup panel, starting on the login
  * screen. Start then loops over camera frames without end, converting and running detection on
  * each one and counting faces whose box centre lies in a central window. Only when exactly one

@@ -1,5 +1,5 @@
 /*
- * Desktop variant of the kiosk screen flow, with a smaller set of panels. Awake binds and hides
+ * Desktop variant of the tablet screen flow, with a smaller set of panels. Awake binds and hides
  * the panels and starts on the login screen. Start loops over camera frames, projects each face's
  * head position to screen space with the main camera and counts the faces inside a central screen
  * window. Exactly one such face triggers DetectYESAction, otherwise DetectNOAction runs. After
