@@ -404,10 +404,9 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         TimeZone zone = TimeZone.CurrentTimeZone;
         string hr = zone.GetUtcOffset(pastTime).ToString("hh");
         string mn = zone.GetUtcOffset(pastTime).ToString("mm");
-        // The hours and minutes come from the TimeSpan without a sign, which the PM string
-        // supplies.
-        string PM = zone.GetUtcOffset(pastTime) >= TimeSpan.Zero ? "+" : "-";
-        putWorkerInfo.date_of_entry = pastTime.ToString("yyyy-MM-ddTHH:mm:ss" + PM + hr + ":" + mn);
+        // The hours and minutes come from the TimeSpan without a sign, which sign supplies.
+        string sign = zone.GetUtcOffset(pastTime) >= TimeSpan.Zero ? "+" : "-";
+        putWorkerInfo.date_of_entry = pastTime.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hr + ":" + mn);
         string expired_health_check = worker.expired_health_check;
         int year2 = int.Parse(expired_health_check.Substring(0, 4));
         int month2 = int.Parse(expired_health_check.Substring(5, 2));
@@ -416,8 +415,8 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         // The offset is worked out again, as daylight saving may differ on the expiry date.
         hr = zone.GetUtcOffset(pastTime2).ToString("hh");
         mn = zone.GetUtcOffset(pastTime2).ToString("mm");
-        PM = zone.GetUtcOffset(pastTime2) >= TimeSpan.Zero ? "+" : "-";
-        putWorkerInfo.expired_health_check = pastTime2.ToString("yyyy-MM-ddTHH:mm:ss" + PM + hr + ":" + mn);
+        sign = zone.GetUtcOffset(pastTime2) >= TimeSpan.Zero ? "+" : "-";
+        putWorkerInfo.expired_health_check = pastTime2.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hr + ":" + mn);
         putWorkerInfo.qualification = worker.qualification;
         putWorkerInfo.emergency_contact_number = worker.emergency_contact_number;
         putWorkerInfo.paid_per_date = worker.paid_per_date;

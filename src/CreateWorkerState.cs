@@ -315,24 +315,24 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
     {
         workerPostForm.name = WorkerName.GetValidText;
         workerPostForm.company_id = companylist[CompanyName.input.value - 1].id;
-        string deID = dateOfEntryCal._target.text;
+        string dateOfEntry = dateOfEntryCal._target.text;
 
-        int year = int.Parse(deID.Substring(0, 4));
-        int month = int.Parse(deID.Substring(5, 2));
-        int day = int.Parse(deID.Substring(8, 2));
+        int year = int.Parse(dateOfEntry.Substring(0, 4));
+        int month = int.Parse(dateOfEntry.Substring(5, 2));
+        int day = int.Parse(dateOfEntry.Substring(8, 2));
         System.DateTime CurrentDateTime = new System.DateTime(year, month, day, 23, 59, 59);
 
         var localTime = System.TimeZone.CurrentTimeZone;
         string hour_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("hh");
         string minute_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("mm");
-        string gap = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
-        workerPostForm.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
+        string sign = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
+        workerPostForm.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hour_diff + ":" + minute_diff);
 
         System.DateTime ExpireDateTime = new System.DateTime(2030, 12, 31, 23, 59, 59);
         hour_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("hh");
         minute_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("mm");
-        gap = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
-        workerPostForm.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
+        sign = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
+        workerPostForm.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hour_diff + ":" + minute_diff);
 
         workerPostForm.qualification = "";
         workerPostForm.emergency_contact_number = EmergencyContactNumber.GetValidText;
@@ -358,24 +358,24 @@ public class CreateWorkerState : MonoBehaviour, IStateMachine
         POST_WorkerInfo post = new POST_WorkerInfo();
         post.name = WorkerName.GetValidText;
         post.company_id = companylist[CompanyName.input.value - 1].id;
-        string deID = dateOfEntryCal._target.text;
+        string dateOfEntry = dateOfEntryCal._target.text;
 
-        int year = int.Parse(deID.Substring(0, 4));
-        int month = int.Parse(deID.Substring(5, 2));
-        int day = int.Parse(deID.Substring(8, 2));
+        int year = int.Parse(dateOfEntry.Substring(0, 4));
+        int month = int.Parse(dateOfEntry.Substring(5, 2));
+        int day = int.Parse(dateOfEntry.Substring(8, 2));
         System.DateTime CurrentDateTime = new System.DateTime(year, month, day, 23, 59, 59);
 
         var localTime = System.TimeZone.CurrentTimeZone;
         string hour_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("hh");
         string minute_diff = localTime.GetUtcOffset(CurrentDateTime).ToString("mm");
-        string gap = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
-        post.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
+        string sign = localTime.GetUtcOffset(CurrentDateTime) >= System.TimeSpan.Zero ? "+" : "-";
+        post.date_of_entry = CurrentDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hour_diff + ":" + minute_diff);
 
         System.DateTime ExpireDateTime = new System.DateTime(2030, 12, 31, 23, 59, 59);
         hour_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("hh");
         minute_diff = localTime.GetUtcOffset(ExpireDateTime).ToString("mm");
-        gap = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
-        post.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + gap + hour_diff + ":" + minute_diff);
+        sign = localTime.GetUtcOffset(ExpireDateTime) >= System.TimeSpan.Zero ? "+" : "-";
+        post.expired_health_check = ExpireDateTime.ToString("yyyy-MM-ddTHH:mm:ss" + sign + hour_diff + ":" + minute_diff);
 
         post.qualification = "";
         post.emergency_contact_number = EmergencyContactNumber.GetValidText;
