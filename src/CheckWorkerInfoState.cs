@@ -234,11 +234,11 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
     public string FindCompanyName(int companyId)
     {
         // Linear search by id; returns an empty string if no company matches.
-        for(int i = ((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist.Count, j = 0; j < i; j++)
+        for(int count = ((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist.Count, i = 0; i < count; i++)
         {
-            if (((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist[j].id == companyId)
+            if (((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist[i].id == companyId)
             {
-                return ((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist[j].name;
+                return ((CreateWorkerState)FaceSceneBehavior.inst.CreateWorkerState).companylist[i].name;
             }
         }
         return "";
@@ -250,11 +250,11 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
     /// </summary>
     int FindCompanyId(string name)
     {
-        for (int i = ((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList.Count, j = 0; j < i; j++)
+        for (int count = ((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList.Count, i = 0; i < count; i++)
         {
-            if (name.CompareTo(((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList[j].name) == 0)
+            if (name.CompareTo(((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList[i].name) == 0)
             {
-                return ((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList[j].id;
+                return ((WorkerSelectState)FaceSceneBehavior.inst.SelectWorkerState).companyList[i].id;
             }
         }
         return 0;
