@@ -499,8 +499,8 @@ public class CheckWorkerInfoState : MonoBehaviour, IStateMachine
         }
     }
     /// <summary>
-    /// Handles the PUT result with the same code branches as ProcessPostWorkerInfoResult, except that success moves to the
-    /// update-finish state.
+    /// Handles the PUT result with the same code branches as ProcessPostWorkerInfoResult, except
+    /// that success moves to the update-finish state.
     /// </summary>
     private void ProcessPutWorkerInfoResult(ref Result result)
     {
