@@ -145,8 +145,8 @@ public class TabletTests
         Assert.Equal(new Color32(118, 171, 214, 255), Colour(Driver.Get<Button>("EditInfoButton").image));
         Assert.Equal(new Color32(0, 0, 0, 255), Colour(Driver.Get<Button>("SelectWorker/NextButton").image));
         d.Do("click SelectWorker/BackButton");
-        Assert.Same(F.HomeState, F.currentState);
         d.UntilShown("LicenseExpired");
+        Assert.Same(F.HomeState, F.previousState);
         F.ChangeState(F.SelectWorkerState);
         d.Do("click SelectWorker/LogoutButton");
         Assert.Same(F.LoginState, F.currentState);
@@ -243,8 +243,8 @@ public class TabletTests
         d.UntilShown("SelectWorker/Error");
         Assert.StartsWith("Error Code: FACE-F0010\n", Driver.Text("SelectWorker/Error/ErrorMsgbody"));
         d.Do("click SelectWorker/Error/BackToHomeButton");
-        Assert.Same(F.HomeState, F.currentState);
         d.UntilShown("LicenseExpired");
+        Assert.Same(F.HomeState, F.previousState);
         NetworkManager.inst.URL = "http://127.0.0.1:1";
         F.ChangeState(F.SelectWorkerState);
         d.UntilShown("SelectWorker/Error");
